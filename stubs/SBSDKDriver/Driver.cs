@@ -4,6 +4,7 @@
 using System;
 using System.Collections.Generic;
 using System.Drawing;
+using System.Linq;
 
 namespace SBSDKDriver
 {
@@ -78,7 +79,7 @@ namespace SBSDKDriver
             if (words[0] == "board")
             {
                 words = line.Split(new char[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
-                List<string> capabilities = new List<string>(words);
+                List<string> capabilities = new List<string>(words.Skip(7));
                 Board board = new Board();
                 board.Number = Int32.Parse(words[1]);
                 board.Model = words[2];
