@@ -81,11 +81,13 @@ namespace DraleRix
         }
 
         /// <summary>
-        /// Clears the singleton but does not unhook the old instance's ToolChange handler, so that
-        /// instance keeps receiving tool changes until it is finalized.
+        /// Clears the singleton and unhooks the old instance's ToolChange handler, so that
+        /// instance no longer receives tool changes after a later Init.
         /// </summary>
         public static void Reset()
         {
+            if (_instance != null)
+                _instance._sbsdkInstance.ToolChange -= _instance.sbConnector_ToolChanged;
             _instance = null;
         }
 
@@ -639,8 +641,13 @@ namespace DraleRix
             // finger, eraser settles ties.
             InkTool tool = GetTool(pointerId);
             
+            // Board 0 falls back to the pointer id as the board id, as GetTool does.
+            int boardId = GetBoardIdFromPointerId(pointerId);
+            if (boardId == 0)
+                boardId = pointerId;
+
             InkTool assignedPenTool, assignedFingerTool, assignedMouseTool, assignedEraserTool;
-            GetAssignedToolsForBoard(GetBoardIdFromPointerId(pointerId), out assignedPenTool,
+            GetAssignedToolsForBoard(boardId, out assignedPenTool,
                 out assignedFingerTool, out assignedMouseTool, out assignedEraserTool);
 
             if (tool == assignedPenTool)
