@@ -343,10 +343,7 @@ namespace DraleRix
             if (bOneTouchRewardOverride || FakeToolChangeByTouchRecognition)
             {
                 // Finger and mouse are always both overridden together.
-                List<InputType> overrideInputType = new List<InputType>();
-                overrideInputType.Add(InputType.Finger);
-                overrideInputType.Add(InputType.Mouse);
-                InputType[] inputTypeOverrideArray = overrideInputType.ToArray();
+                InputType[] inputTypeOverrideArray = new InputType[] { InputType.Finger, InputType.Mouse };
 
                 InkTool overrideFingerTool = new InkTool();
                 // Back-dating the override keeps its timestamp older than the real tool, so
@@ -485,7 +482,6 @@ namespace DraleRix
         /// <returns>Returns null if input type not found.</returns>
         public InkTool GetTool(int pointerId)
         {
-            InkTool outputTool = null;
             int boardId = GetBoardIdFromPointerId(pointerId);
 
             // Board 0 covers negative pointer ids and pointers the SDK cannot place, and the
@@ -503,7 +499,7 @@ namespace DraleRix
             }
             else
             {
-                return outputTool;
+                return null;
             }
         }
 
@@ -516,8 +512,6 @@ namespace DraleRix
         /// <returns>Returns null if board not found.</returns>
         public InkTool GetToolForBoard(int boardId, InputType type)
         {
-            InkTool outputTool = null;
-
             BoardToolState toolState = null;
             if (m_boardState.TryGetValue(boardId, out toolState))
             {
@@ -538,7 +532,7 @@ namespace DraleRix
             }
             else
             {
-                return outputTool;
+                return null;
             }
         }
 
@@ -592,10 +586,9 @@ namespace DraleRix
             out InkTool mouseTool, out InkTool eraserTool)
         {
             BoardToolState toolState = null;
-            InkTool defaultTool = null;
             eraserTool = null;
             // All four outputs start as null, so a missing board yields nulls along with false.
-            penTool = fingerTool = mouseTool = defaultTool;
+            penTool = fingerTool = mouseTool = null;
 
             // The first key value in the dictionary should be the one board for the board we
             // track. This fixes the Bridgit inputs as it puts the mouse port first then the data port.
@@ -871,11 +864,9 @@ namespace DraleRix
                 System.Xml.XmlAttribute attProp = (System.Xml.XmlAttribute)myAttributes.GetNamedItem("stroke-width");
                 if (attProp != null)
                 {
-                    String strX = attProp.Value;
                     // A failed TryParse already sets the value to 0; the check below only makes
                     // that explicit.
-                    bool b = Int32.TryParse(strX, out strokeWidth);
-                    if (!b)
+                    if (!Int32.TryParse(attProp.Value, out strokeWidth))
                         strokeWidth = 0;
                 }
             }
@@ -939,7 +930,7 @@ namespace DraleRix
                 if (attProp != null)
                 {
                     int nProcessed = 0;
-                    int nComma = 0;
+                    int nSpace = 0;
 
                     // Adding a trailing space means the last pair also ends in a separator, so
                     // "1,2 3,4" gives the pairs "1,2" and "3,4". The loop ends once no more spaces
@@ -948,19 +939,19 @@ namespace DraleRix
                     pt += " ";
 
                     // HACK: Some boards don't send the regex valid string "<x>,<y> " - No space at the end. Check for this.
-                    while (nComma != -1)
+                    while (nSpace != -1)
                     {
-                        nComma = pt.IndexOf(' ', nProcessed);
-                        if (nComma != -1)
+                        nSpace = pt.IndexOf(' ', nProcessed);
+                        if (nSpace != -1)
                         {
                             // Runs of spaces produce empty tokens, which have no comma and are
                             // skipped.
-                            string pointValue = pt.Substring(nProcessed, nComma - nProcessed);
-                            int nSpace = pointValue.IndexOf(",", 0);
-                            if (nSpace != -1)
+                            string pointValue = pt.Substring(nProcessed, nSpace - nProcessed);
+                            int nComma = pointValue.IndexOf(",", 0);
+                            if (nComma != -1)
                             {
-                                string X = pointValue.Substring(0, nSpace);
-                                string Y = pointValue.Substring(nSpace + 1);
+                                string X = pointValue.Substring(0, nComma);
+                                string Y = pointValue.Substring(nComma + 1);
 
                                 // Coordinates are parsed with the invariant culture so that "1.5"
                                 // is read the same whatever the user's locale. A non-numeric value
@@ -971,7 +962,7 @@ namespace DraleRix
                             }
                             // The search for the next point starts just after the separator that
                             // was found.
-                            nProcessed = nComma + 1;  // Goto the next point location
+                            nProcessed = nSpace + 1;  // Goto the next point location
                         }
                     }
                 }
@@ -983,9 +974,7 @@ namespace DraleRix
         public static bool IsBridgitRunning()
         {
             System.Diagnostics.Process[] p = System.Diagnostics.Process.GetProcessesByName("Bridgit");
-            bool isRunning = (p.Length > 0);
-
-            return isRunning;
+            return (p.Length > 0);
         }
 
         public static bool ConvertPointFromScreenToClient(IntPtr hWnd, ref System.Windows.Point pt)
@@ -1016,9 +1005,7 @@ namespace DraleRix
             // The buffer caps titles at 512 characters, including the terminator, so longer titles
             // come back truncated.
             NativeInteropMethods.GetWindowText(hWnd, sb, 512);
-            string title = sb.ToString();
-
-            return title;
+            return sb.ToString();
         }
      }
 
